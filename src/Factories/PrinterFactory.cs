@@ -47,7 +47,7 @@ namespace Ixrorio.HardwareLink.Factories
         {
             switch (configuration.Type)
             {
-                case PrinterType.Com:
+                case PrinterType.Usb:
                     var availablePorts = SerialPort.GetPortNames();
                     if (!availablePorts.Contains(configuration.ComPort))
                     {
