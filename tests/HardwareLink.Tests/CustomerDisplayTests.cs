@@ -30,9 +30,10 @@ namespace Ixrorio.HardwareLink.Tests
             await client.PostAsJsonAsync("/customer-display/side-by-side",
                 new { Line0Left = "Cappuccino grande", Line0Right = "12.50", Line1Right = "30.00" });
             await client.PostAsJsonAsync("/customer-display/side-by-side", new { Line0Left = "", Line1Right = "30.00" });
+            await client.PostAsJsonAsync("/customer-display/side-by-side", new { Line0Left = "Tea" });
 
             // Columns 20: the first line keeps to 19.
-            byte[] expected = [0x1B, 0x40, 0x0C, .. "Cappuccino gr 12.50"u8, 0x1B, 0x40, 0x0C, .. "Total: 30.00"u8];
+            byte[] expected = [0x1B, 0x40, 0x0C, .. "Cappuccino gr 12.50"u8, 0x1B, 0x40, 0x0C, .. "Total: 30.00"u8, 0x1B, 0x40, 0x0C, .. "Tea "u8];
             Assert.Equal(expected, display.Received(expected.Length));
         }
 

@@ -57,7 +57,7 @@ namespace Ixrorio.HardwareLink.Tests
                 var response = await host.CreateClient().PostAsync("/drawer/open", null);
 
                 Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-                Assert.Equal([0x1B, 0x40, 0x1B, 0x70, 0x00], File.ReadAllBytes(Device));
+                Assert.Equal([0x1B, 0x40, 0x1B, 0x70, 0x00, 0x3C, 0x78], File.ReadAllBytes(Device));
             }
         }
     }

@@ -101,8 +101,8 @@ public class CashDrawerController : ControllerBase
                     await drawer.InitializeAsync();
                 }
 
-                // Reset printer & set pin 2 as the drawer connection.
-                await drawer.WriteAsync(new byte[] {0x1B, 0x40, 0x1B, 0x70, 0x00});
+                // Reset printer & pulse pin 2 (120 ms on, 240 ms off, in 2 ms units) to open the drawer.
+                await drawer.WriteAsync(new byte[] {0x1B, 0x40, 0x1B, 0x70, 0x00, 0x3C, 0x78});
             }
             finally
             {

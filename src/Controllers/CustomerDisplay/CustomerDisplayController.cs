@@ -68,7 +68,7 @@ namespace Ixrorio.HardwareLink.Controllers.CustomerDisplay
             if (!string.IsNullOrWhiteSpace(model.Line0Left))
             {
                 var truncatedLine =
-                    TruncateString(model.Line0Left, columns - model.Line0Right.Length - 1);
+                    TruncateString(model.Line0Left, columns - (model.Line0Right?.Length ?? 0) - 1);
                 fullLine = truncatedLine + " " + model.Line0Right;
             }
             else if (!string.IsNullOrWhiteSpace(model.Line1Right))
