@@ -127,8 +127,8 @@ public class CashDrawerController : ControllerBase
         // the drawer command.
         printer.Write(
             ByteSplicer.Combine(
-                EscPosHelper.ClearDataAndResetBudder,
+                EscPosHelper.ClearDataAndResetBuffer,
                 epSON.CashDrawerOpenPin2(120, 240),
-                EscPosHelper.ClearDataAndResetBudder));
+                EscPosHelper.ClearDataAndResetBuffer));
     }
 }

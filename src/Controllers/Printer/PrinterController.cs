@@ -69,7 +69,7 @@ namespace Ixrorio.HardwareLink.Controllers.Printer
 
             bytesToSend.Add(e.FeedLines(2));
             bytesToSend.Add(e.FullCut());
-            bytesToSend.Add(EscPosHelper.ClearDataAndResetBudder);
+            bytesToSend.Add(EscPosHelper.ClearDataAndResetBuffer);
 
             logger.LogInformation(
                 $"Creating printer with " +
