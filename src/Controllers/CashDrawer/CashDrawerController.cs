@@ -118,7 +118,7 @@ public class CashDrawerController : ControllerBase
     {
         await Task.Yield();
 
-        var epSON   = new EPSON();
+        var epson   = new EPSON();
         // Only the printer built from this configuration is used; Printer2 is not consulted for
         // the drawer.
         var printer = PrinterFactory.Create(printerConfiguration, false);
@@ -128,7 +128,7 @@ public class CashDrawerController : ControllerBase
         printer.Write(
             ByteSplicer.Combine(
                 EscPosHelper.ClearDataAndResetBuffer,
-                epSON.CashDrawerOpenPin2(120, 240),
+                epson.CashDrawerOpenPin2(120, 240),
                 EscPosHelper.ClearDataAndResetBuffer));
     }
 }

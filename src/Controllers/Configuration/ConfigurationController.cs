@@ -86,9 +86,9 @@ public class ConfigurationController : ControllerBase
                 //Add USB device support.
                 .Aggregate(WindowsUsbDeviceFactoryExtensions.CreateWindowsUsbDeviceFactory());
 
-        var sr = await deviceFactory.GetConnectedDeviceDefinitionsAsync();
+        var definitions = await deviceFactory.GetConnectedDeviceDefinitionsAsync();
 
-        return this.Ok(sr.Select(x => new
+        return this.Ok(definitions.Select(x => new
         {
             x.DeviceId,
             x.ProductName

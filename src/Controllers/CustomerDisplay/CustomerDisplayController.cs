@@ -50,7 +50,7 @@ namespace Ixrorio.HardwareLink.Controllers.CustomerDisplay
         }
 
         [HttpPost("/customer-display/side-by-side")]
-        public async Task<IActionResult> DisplaySideBySideLIne(
+        public async Task<IActionResult> DisplaySideBySideLine(
             [FromBody] DisplaySideLineRequest model,
             [FromServices] IOptionsSnapshot<CustomerDisplayConfiguration> displayOptions,
             [FromServices] ILogger<CustomerDisplayController> logger)
