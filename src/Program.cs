@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Ports;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using ESCPOS_NET.Emitters;
 using Microsoft.AspNetCore;
@@ -48,8 +47,7 @@ namespace Ixrorio.HardwareLink
             try
             {
                 Log.Information("Starting web host");
-                var cts = new CancellationTokenSource();
-                await host.RunAsync(cts.Token);
+                await host.RunAsync();
             }
             catch (Exception ex)
             {

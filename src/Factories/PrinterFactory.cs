@@ -55,18 +55,16 @@ namespace Ixrorio.HardwareLink.Factories
                             $"The specified COM port {configuration.ComPort} is not available. Available ports: {string.Join(", ", availablePorts)}");
                     }
 
-                    var printerA = new SerialPrinter(
+                    return new SerialPrinter(
                         configuration.ComPort,
                         115200);
-                    return printerA;
 
                 case PrinterType.Network:
-                    var printerB = new NetworkPrinter(
+                    return new NetworkPrinter(
                         new NetworkPrinterSettings()
                         {
                             ConnectionString = $"{configuration.IpAddress}:9100"
                         });
-                    return printerB;
                 default:
                     throw new ArgumentOutOfRangeException();
             }

@@ -15,8 +15,7 @@ public static class TerminalConfiguration
         //Create configuration file if it does not exist.
         if (!file.Exists)
         {
-            var sw = file.CreateText();
-            await using (sw)
+            await using (var sw = file.CreateText())
             {
                 await sw.WriteAsync(GenerateTerminalConfiguration());
             }
@@ -24,8 +23,7 @@ public static class TerminalConfiguration
 
         Configuration = new Dictionary<string, string>();
 
-        var sr = file.OpenText();
-        using (sr)
+        using (var sr = file.OpenText())
         {
             string line;
             while ((line = await sr.ReadLineAsync()) != null)
